@@ -31,10 +31,10 @@ namespace Exemplar {
 		private int height=480;
 
 		// directories
-		private string imageBasedir = "..\\data\\image\\"; 
-		private string dataBasedir = "..\\data\\vector\\";
-		private string overlayBasedir = "..\\data\\overlay\\";
-		private string configBasedir = "..\\config\\";
+		private string imageBasedir = "../data/image/"; 
+		private string dataBasedir = "../data/vector/";
+		private string overlayBasedir = "../data/overlay/";
+		private string configBasedir = "../config/";
 			
 		// zoom is the camera zoom
 		// = pixels / distance unit
@@ -440,7 +440,7 @@ namespace Exemplar {
 				Array.Sort(list);
 				foreach (string dir in list) {
 					// makes it look better -- eg. "person" instead of ".\mapdata\person"
-					string shortDir = dir.Substring(dir.LastIndexOf("\\")+1);
+					string shortDir = Path.GetFileName(dir);
 					log.debug("Found map data directory ["+dir+"]");
 					mapList.Add(new Map(dataBasedir,shortDir,layerInfo));
 				}
@@ -680,7 +680,7 @@ namespace Exemplar {
 			
 		private void InitializeComponent() {
 			log.debug("Component Initialising");
-			icon = new Icon("..\\images\\galtetia.ico");
+			icon = new Icon("../images/galtetia.ico");
 			this.Icon = icon;
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(width, height);

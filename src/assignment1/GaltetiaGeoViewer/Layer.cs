@@ -45,7 +45,7 @@ namespace Com.Galtetia
 
 			name = file;
 			log.debug( "Creating layer " + name );
-			this.filename = path + "\\" + file;
+			this.filename = Path.Combine( path, file );
 			
 			arcList = new ArrayList();
 			labelList = new ArrayList();

@@ -82,7 +82,7 @@ namespace Exemplar {
 		}
 
 		protected override void Dispose( bool disposing ) {
-			WriteConfig();	// write config.fem
+			WriteConfig(configBasedir+"config.fem");	// write config.fem
 			if( disposing ) {
 				if(components != null) {
 					components.Dispose();
@@ -231,7 +231,7 @@ namespace Exemplar {
 		/// the layers, etc.  This occurs when the program ends, and can later
 		/// be read on start up to retrieve the previous states.
 		/// </summary>
-		private void WriteConfig() {
+		private void WriteConfig(string filename) {
 			log.notice("Writing Config File");
 			if(!Directory.Exists(configBasedir)) {
 				log.warning("No config directory exists.  Creating...");
@@ -261,7 +261,7 @@ namespace Exemplar {
 			data += layerInfo.GetConfig();
 
 			// writes the data to config/config.fem file
-			StreamWriter sw = new StreamWriter(configBasedir+"config.fem");
+			StreamWriter sw = new StreamWriter(filename);
 			sw.WriteLine(data);
 			sw.Close();
 			log.debug("Finished writing");
@@ -613,7 +613,9 @@ namespace Exemplar {
 				fd = new SaveFileDialog();
 				fd.DefaultExt="*.fem";
 				fd.Filter="All Files (*.*)|*.fem";
-				fd.ShowDialog();
+				if(fd.ShowDialog() == DialogResult.OK) {
+					WriteConfig(fd.FileName);
+				}
 			}
 			// File menu - exit program
 			else if(Title == "E&xit") {

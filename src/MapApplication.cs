@@ -161,6 +161,21 @@ namespace Exemplar {
 							}
 							else if(inputAttribute.ToLower()=="color") {
 								log.debug("Setting "+inputBlockName+"'s Color to "+inputValue);
+								Match mColor = new Regex(@"A=(\d+), R=(\d+), G=(\d+), B=(\d+)").Match(inputValue);
+								if(mColor.Success) {
+									Color color = Color.FromArgb(Int32.Parse(""+mColor.Groups[1]),Int32.Parse(""+mColor.Groups[2]),Int32.Parse(""+mColor.Groups[3]),Int32.Parse(""+mColor.Groups[4]));
+									layerInfo.colorHash[inputBlockName] = color;
+									// the shown maps' layers are loaded already
+									foreach(Map map in mapList) {
+										if(map.LayerList != null) {
+											foreach(Layer layer in map.LayerList) {
+												if(layer.Name == inputBlockName) {
+													layer.Color = color;
+												}
+											}
+										}
+									}
+								}
 							}
 							else if(inputAttribute.ToLower()=="penwidth") {
 								log.debug("Setting "+inputBlockName+"'s Penwidth to "+inputValue);

@@ -57,6 +57,8 @@ namespace Com.Galtetia
 		
 		public String Name{ get{ return name; } }
 		
+		public Color Color{ set{ color = value; } }
+		
 		/// <summary>
         /// Load the file to make the layer.
         /// </summary>

@@ -46,6 +46,10 @@ namespace Exemplar {
 		private int crosshairsSize = 5;
 		private MenuItem crosshairsMenuItem;
 
+		// the text asked for by Find and the index of the last place found
+		private string findText;
+		private int findIndex = -1;
+
 		public MapApplication() {
 			log = new Log(Log.NOTICE);
 			log.notice("Application started");
@@ -637,10 +641,14 @@ namespace Exemplar {
 				Dispose();
 			}
 			else if(Title == "&Find..") {
-				log.warning("Find not yet implemented");
+				string text = AskText("Find");
+				if(text != null) {
+					findText = text;
+					FindPlace(0);
+				}
 			}
 			else if(Title == "Find &Next..") {
-				log.warning("Find Next not yet implemented");
+				FindPlace(findIndex+1);
 			}
 			// options menu - location data
 			else if(Title == "Show &Location Data") {
@@ -668,6 +676,69 @@ namespace Exemplar {
 				this.Zoom = this.Zoom*2;
 			}
 
+		}
+
+		// asks for a text in a small modal prompt
+		// returns null on Cancel
+		private string AskText(string title) {
+			Form prompt = new Form();
+			prompt.Text = title;
+			prompt.ClientSize = new Size(220,60);
+			prompt.FormBorderStyle = FormBorderStyle.FixedDialog;
+			TextBox textBox = new TextBox();
+			textBox.SetBounds(10,8,200,20);
+			Button ok = new Button();
+			ok.Text = "OK";
+			ok.DialogResult = DialogResult.OK;
+			ok.SetBounds(50,32,75,23);
+			Button cancel = new Button();
+			cancel.Text = "Cancel";
+			cancel.DialogResult = DialogResult.Cancel;
+			cancel.SetBounds(135,32,75,23);
+			prompt.Controls.AddRange(new Control[] {textBox,ok,cancel});
+			prompt.AcceptButton = ok;
+			prompt.CancelButton = cancel;
+			string text = null;
+			if(prompt.ShowDialog(this) == DialogResult.OK) {
+				text = textBox.Text;
+			}
+			prompt.Dispose();
+			return text;
+		}
+
+		// recentres the view on the first place from start on
+		// whose name holds the find text: the annotation texts
+		// of the shown maps, then the names of the shown overlays
+		private void FindPlace(int start) {
+			ArrayList places = new ArrayList();
+			foreach(Map map in mapList) {
+				if(map.Visible) {
+					foreach(Layer layer in map.LayerList) {
+						foreach(Com.Galtetia.Label label in layer.LabelList) {
+							Location at = (Location)label.textLineVertices[0];
+							places.Add(new Location(at.x,at.y,label.text));
+						}
+					}
+				}
+			}
+			foreach(Overlay overlay in overlayList) {
+				if(overlay.Visible) {
+					places.AddRange(overlay.LocationList);
+				}
+			}
+			for(int i=0; findText != null && findText != "" && i<places.Count; i++) {
+				int n = (start+i)%places.Count;
+				Location place = (Location)places[n];
+				if(place.name.ToLower().IndexOf(findText.ToLower()) >= 0) {
+					log.debug("Found "+place.name);
+					findIndex = n;
+					location.x = place.x;
+					location.y = place.y;
+					this.UpdateLocation();
+					return;
+				}
+			}
+			log.warning("Nothing found for ["+findText+"]");
 		}
 
 		private void UpdateLocation() {

@@ -60,6 +60,10 @@ namespace Com.Galtetia
 			get { return name; }
 		}
 
+		public ArrayList LocationList {
+			get { return locationList; }
+		}
+
 		public void Load(string filename) {
 			catFieldNumHash = new Hashtable();
 			catColorHash = new Hashtable();

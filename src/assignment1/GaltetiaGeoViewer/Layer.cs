@@ -57,6 +57,8 @@ namespace Com.Galtetia
 		
 		public String Name{ get{ return name; } }
 		
+		public ArrayList LabelList{ get{ return labelList; } }
+		
 		public Color Color{ set{ color = value; } }
 		
 		/// <summary>

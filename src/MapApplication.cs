@@ -566,7 +566,7 @@ namespace Exemplar {
 
 			// About
 			MenuItem helpMenu = mainMenu.MenuItems.Add("&About");
-			helpMenu.MenuItems.Add(new MenuItem("&About"));		// Need this to force MenuItems.Add into being recognized *grrr*
+			helpMenu.MenuItems.Add(new MenuItem("&About", new EventHandler(HandleGeneralMenuClick)));		// Need this to force MenuItems.Add into being recognized *grrr*
 				
 			this.Menu = mainMenu;
 			this.BackColor =Color.LightGray;
@@ -649,6 +649,10 @@ namespace Exemplar {
 			}
 			else if(Title == "Find &Next..") {
 				FindPlace(findIndex+1);
+			}
+			// about menu - about
+			else if(Title == "&About") {
+				MessageBox.Show("Galtetia Exemplar Map", "About");
 			}
 			// options menu - location data
 			else if(Title == "Show &Location Data") {

@@ -4,6 +4,7 @@ namespace Exemplar {
 	using System.Collections;
 	using System.ComponentModel;
 	using System.Windows.Forms;
+	using System.Globalization;
 	using System.IO;
 	using System.Text.RegularExpressions;
 	using Com.Galtetia;
@@ -106,7 +107,7 @@ namespace Exemplar {
 				log.debug("File opened successfully.  Reading...");
 
 				// block start regexp
-				Regex retBlockStart = new Regex(@"^(.+)-(.+)$");
+				Regex retBlockStart = new Regex(@"^(.+?)-(.+)$");
 
 				// attribute regexp
 				Regex retParse = new Regex(@"^  (.+):(.+);$");
@@ -215,8 +216,8 @@ namespace Exemplar {
 							}
 							else if(inputAttribute.ToLower()=="location") {
 								try {
-									double loc_x = Double.Parse(inputValue.Substring(0,inputValue.IndexOf(",")));
-									double loc_y = Double.Parse(inputValue.Substring(inputValue.IndexOf(",")+1));
+									double loc_x = Double.Parse(inputValue.Substring(0,inputValue.IndexOf(",")),CultureInfo.InvariantCulture);
+									double loc_y = Double.Parse(inputValue.Substring(inputValue.IndexOf(",")+1),CultureInfo.InvariantCulture);
 									location = new Location(loc_x,loc_y);
 									this.UpdateLocation();
 								}
@@ -265,7 +266,7 @@ namespace Exemplar {
 			data+="  zoom:"+zoom+";\r\n";
 			data+="  crosshairs:"+crosshairsVisible+";\r\n";
 			data+="  locationData:"+locationDataVisible+";\r\n";
-			data+="  location:"+location.x+","+location.y+";\r\n";
+			data+="  location:"+location.x.ToString(CultureInfo.InvariantCulture)+","+location.y.ToString(CultureInfo.InvariantCulture)+";\r\n";
 			data+="}\r\n";
 			data+="\r\n";
 
@@ -810,8 +811,8 @@ namespace Exemplar {
 
 		private void HandleResize(object sender, EventArgs e) {
 			Control c = (Control)sender;
-			height=c.Size.Height;
-			width=c.Size.Width;
+			height=c.ClientSize.Height;
+			width=c.ClientSize.Width;
 			this.RefreshDisplay();
 		}
 

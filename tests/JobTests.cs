@@ -46,10 +46,10 @@ namespace Exemplar.Tests {
 		public void CheckedVectorMapDrawsItsLayers() {
 			MapApplication app = Start();
 			MenuItem maps = Item(app, "Maps", "Vector Maps");
-			Assert.Equal(new string[] {"&Layers", "-", "coast", "towns"}, Texts(maps));
+			Assert.Equal(new string[] {"&Layers", "-", "coast", "north-towns"}, Texts(maps));
 			Assert.False(Near(Draw(app, 640, 480), 70, 240, Ocean));
 			Item(app, "Maps", "Vector Maps", "coast").PerformClick();
-			Item(app, "Maps", "Vector Maps", "towns").PerformClick();
+			Item(app, "Maps", "Vector Maps", "north-towns").PerformClick();
 			Assert.True(Item(app, "Maps", "Vector Maps", "coast").Checked);
 			Bitmap drawn = Draw(app, 640, 480);
 			Assert.True(Near(drawn, 70, 240, Ocean));
@@ -61,7 +61,7 @@ namespace Exemplar.Tests {
 		public void LayersMenuHidesAndShowsLayers() {
 			MapApplication app = Start();
 			Item(app, "Maps", "Vector Maps", "coast").PerformClick();
-			Item(app, "Maps", "Vector Maps", "towns").PerformClick();
+			Item(app, "Maps", "Vector Maps", "north-towns").PerformClick();
 			MenuItem layers = Item(app, "Maps", "Vector Maps", "Layers");
 			Assert.Equal(5, layers.MenuItems.Count);
 			Assert.Contains("Political Ocean (network)", Texts(layers));
@@ -114,7 +114,7 @@ namespace Exemplar.Tests {
 			Raise(app, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
 			Raise(app, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120));
 			Item(app, "Maps", "Background Maps", "Relief").PerformClick();
-			app.Size = new Size(800, 600);
+			app.ClientSize = new Size(800, 600);
 			Bitmap drawn = Draw(app, 800, 600);
 			Assert.True(Near(drawn, 400, 300, Color.White));
 			Assert.False(Near(drawn, 320, 240, Color.White));
@@ -144,14 +144,14 @@ namespace Exemplar.Tests {
 			Raise(app, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 370, 240, 0));
 			Item(app, "Options", "Show Crosshairs").PerformClick();
 			Item(app, "Options", "Show Location Data").PerformClick();
-			Item(app, "Maps", "Vector Maps", "towns").PerformClick();
+			Item(app, "Maps", "Vector Maps", "north-towns").PerformClick();
 			Item(app, "Maps", "Vector Maps", "Layers", "Populated Places (points)").PerformClick();
 			string settings = Exit(app);
-			Assert.Contains("map-towns\r\n{\r\n  visible:True;", settings);
+			Assert.Contains("map-north-towns\r\n{\r\n  visible:True;", settings);
 			Assert.Contains("  longName:Populated Places (points);\r\n  visible:False;", settings);
 
 			app = Start();
-			Assert.True(Item(app, "Maps", "Vector Maps", "towns").Checked);
+			Assert.True(Item(app, "Maps", "Vector Maps", "north-towns").Checked);
 			Assert.False(Item(app, "Maps", "Vector Maps", "Layers", "Populated Places (points)").Checked);
 			Assert.False(Item(app, "Options", "Show Crosshairs").Checked);
 			Assert.True(Item(app, "Options", "Show Location Data").Checked);
@@ -192,7 +192,7 @@ namespace Exemplar.Tests {
 		public void FindAndFindNextStepThroughMatchingPlaces() {
 			MapApplication app = Start();
 			Item(app, "Maps", "Overlay Maps", "../data/overlay/sites.csv").PerformClick();
-			Item(app, "Maps", "Vector Maps", "towns").PerformClick();
+			Item(app, "Maps", "Vector Maps", "north-towns").PerformClick();
 			// maps before overlays, ignoring case
 			Find(app, "p");
 			Assert.Contains("  location:1,57;", Exit(app));

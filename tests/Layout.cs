@@ -26,11 +26,11 @@ namespace Exemplar.Tests {
 			using(FileStream icon = File.Create(Path.Combine(root, "images/galtetia.ico"))) {
 				Icon.FromHandle(new Bitmap(16, 16).GetHicon()).Save(icon);
 			}
-			Image("a_relief", Color.Red, "name=Relief\nlat1=56\nlon1=-6\nlat2=52\nlon2=-2\n");
+			Image("a_relief", Color.Red, "name=Relief\nlat1=56.0\nlon1=-6.0\nlat2=52.0\nlon2=-2.0\n");
 			Image("b_world", Color.Blue, null);
 			Write("data/vector/coast/ponet.e00", "EXP  0 /TEST/PONET.E00", "ARC  2", Ints(1, 1, 1, 2, 0, 0, 3),
 				Reals(-9, 57, -9, 51), Reals(-8, 51), End, "EOS");
-			Write("data/vector/towns/pppoint.e00", "EXP  0 /TEST/PPPOINT.E00", "LAB  2", Ints(1, 0) + Reals(2, 57),
+			Write("data/vector/north-towns/pppoint.e00", "EXP  0 /TEST/PPPOINT.E00", "LAB  2", Ints(1, 0) + Reals(2, 57),
 				Reals(2, 57, 2, 57), Ints(-1, 0) + Reals(2, 57), "TX7  2", "ANNO.TEXT", Ints(1, 1, 1, 0, 1, 0, 9, 0),
 				Ints(0, 0, 0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0),
 				Reals(0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0), Reals(0, 0, 0, 0, 0),
@@ -74,8 +74,9 @@ namespace Exemplar.Tests {
 			}
 		}
 
-		// each test starts with no settings file
+		// each test starts with no settings file, under a locale whose decimal separator is a comma
 		public Layout() {
+			System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
 			Directory.SetCurrentDirectory(Path.Combine(root, "bin"));
 			if(Directory.Exists("../config")) {
 				Directory.Delete("../config", true);
@@ -84,7 +85,7 @@ namespace Exemplar.Tests {
 
 		public static MapApplication Start() {
 			MapApplication app = new MapApplication();
-			app.Size = new Size(640, 480);
+			app.ClientSize = new Size(640, 480);
 			return app;
 		}
 

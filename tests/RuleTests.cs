@@ -23,10 +23,17 @@ namespace Exemplar.Tests {
 			Assert.True(Near(arcs, 70, 240, Color.Green));
 			Assert.True(Near(arcs, 95, 390, Color.Green));
 
-			Layer towns = new Layer(Path.Combine(root, "data/vector/towns"), "pppoint.e00", Color.Green);
+			Layer towns = new Layer(Path.Combine(root, "data/vector/north-towns"), "pppoint.e00", Color.Green);
 			Assert.True(Near(Paint(towns), 620, 90, Color.Green));
 			Com.Galtetia.Label label = (Com.Galtetia.Label)Assert.Single(towns.LabelList);
 			Assert.Equal("Port Ness", label.text);
+			// the text in the layer's colour
+			bool green = false, white = false;
+			for(int x = 572; x < 600; x++) {
+				green |= Near(Paint(towns), x, 95, Color.Green);
+				white |= Near(Paint(towns), x, 95, Color.White);
+			}
+			Assert.True(green && !white);
 			Assert.Equal(1, ((Location)label.textLineVertices[0]).x);
 			Assert.Equal(57, ((Location)label.textLineVertices[0]).y);
 		}
@@ -44,6 +51,12 @@ namespace Exemplar.Tests {
 
 			here = (Location)new Overlay(Write("long.csv", "latitude,longitude", "51,3")).LocationList[0];
 			Assert.Equal(new double[] {3, 51}, new double[] {here.x, here.y});
+
+			// empty fields, three commas in a row, leading or quoted, keep the columns in place
+			overlay = new Overlay(Write("gaps.csv", "name-Id,note,ref,lat,lon", "Echo,,,51.5,3.5", ",x,y,52,4", "Golf,\"\",z,53,5"));
+			foreach(Location gap in overlay.LocationList) {
+				Assert.Equal(gap.y - 48, gap.x);
+			}
 		}
 
 		static void Settings(string text) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.IO;
@@ -94,10 +95,10 @@ namespace Com.Galtetia
 					double val = 3;
 					string id = "";
 
-					Regex f = new Regex(",,");
-					line = f.Replace(line,",-,");
-					f = new Regex("\"");
+					Regex f = new Regex("\"");
 					line = f.Replace(line,"");
+					f = new Regex("(?<=^|,),");
+					line = f.Replace(line,"-,");
 
 					MatchCollection mc = r.Matches(line);
 
@@ -133,21 +134,21 @@ namespace Com.Galtetia
 							}
 						} else if ( i == latFieldNum ) {
 							try {
-								lat = Double.Parse(value);
+								lat = Double.Parse(value,CultureInfo.InvariantCulture);
 							} catch ( Exception e ) {
 								lat = -9999;
 								log.warning("Bad overlay latitude on line :"+lineCount);
 							}
 						} else if ( i == lonFieldNum ) {
 							try {
-								lon = Double.Parse(value);
+								lon = Double.Parse(value,CultureInfo.InvariantCulture);
 							} catch ( Exception e ) {
 								lon = -9999;
 								log.warning("Bad overlay longitude on line :"+lineCount);
 							}
 						} else if ( i == valFieldNum ) {
 							try {
-								val = Double.Parse(value);
+								val = Double.Parse(value,CultureInfo.InvariantCulture);
 							} catch ( Exception e ) {
 								val = 0;
 								log.warning("Bad overlay value on line :"+lineCount);

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
@@ -62,10 +63,10 @@ public class BgImage {
 							Group grp2 = m.Groups[2];
 							String key = "" + grp1;
 							String val = "" + grp2;
-							if (key.ToLower() == "lat1") {log.debug("lat1=" + val); y1 = Double.Parse(val);}
-							if (key.ToLower() == "lon1") {log.debug("lon1=" + val); x1 = Double.Parse(val);}
-							if (key.ToLower() == "lat2") {log.debug("lat2=" + val); y2 = Double.Parse(val);}
-							if (key.ToLower() == "lon2") {log.debug("lon2=" + val); x2 = Double.Parse(val);}
+							if (key.ToLower() == "lat1") {log.debug("lat1=" + val); y1 = Double.Parse(val, CultureInfo.InvariantCulture);}
+							if (key.ToLower() == "lon1") {log.debug("lon1=" + val); x1 = Double.Parse(val, CultureInfo.InvariantCulture);}
+							if (key.ToLower() == "lat2") {log.debug("lat2=" + val); y2 = Double.Parse(val, CultureInfo.InvariantCulture);}
+							if (key.ToLower() == "lon2") {log.debug("lon2=" + val); x2 = Double.Parse(val, CultureInfo.InvariantCulture);}
 							if (key.ToLower() == "name") {log.debug("name=" + val); name = val;}
 							if (key.ToLower() == "projection") {log.debug("projection=" + val); projection = val;}
 						}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.IO;
@@ -193,8 +194,8 @@ namespace Com.Galtetia
 								{
 									int coverageId = int.Parse( "" + mm.Groups[1] );
 									int polygon = int.Parse( "" + mm.Groups[2] );
-									double x = Double.Parse( "" + mm.Groups[3] );
-									double y = Double.Parse( "" + mm.Groups[4] );
+									double x = Double.Parse( "" + mm.Groups[3], CultureInfo.InvariantCulture );
+									double y = Double.Parse( "" + mm.Groups[4], CultureInfo.InvariantCulture );
 									
 									log.debug( "Lab: coverageId='" + coverageId + "' polygon='" + polygon + "' x='" + x + "' y='" + y + "'" );									
 									locationList.Add( new Location( x, y ) );
@@ -280,17 +281,17 @@ namespace Com.Galtetia
 										if ( mS.Success ) 
 										{
 											log.debug( "Single!" );
-											double x = Double.Parse( "" + mS.Groups[1] );
-											double y = Double.Parse( "" + mS.Groups[2] );
+											double x = Double.Parse( "" + mS.Groups[1], CultureInfo.InvariantCulture );
+											double y = Double.Parse( "" + mS.Groups[2], CultureInfo.InvariantCulture );
 											arc.Add( new Location( x, y ) );
 										}
 										else if ( mD.Success ) 
 										{
 											log.debug( "Double!" );											
-											double x1 = Double.Parse( "" + mD.Groups[1] );
-											double y1 = Double.Parse( "" + mD.Groups[2] );
-											double x2 = Double.Parse( "" + mD.Groups[3] );
-											double y2 = Double.Parse( "" + mD.Groups[4] );
+											double x1 = Double.Parse( "" + mD.Groups[1], CultureInfo.InvariantCulture );
+											double y1 = Double.Parse( "" + mD.Groups[2], CultureInfo.InvariantCulture );
+											double x2 = Double.Parse( "" + mD.Groups[3], CultureInfo.InvariantCulture );
+											double y2 = Double.Parse( "" + mD.Groups[4], CultureInfo.InvariantCulture );
 											arc.Add( new Location( x1, y1 ) );
 											arc.Add( new Location( x2, y2 ) );
 										}
@@ -377,8 +378,8 @@ namespace Com.Galtetia
 										Match mTXs = rTXe.Match( s );
 										if ( mTXs.Success ) 
 										{
-											x = Double.Parse( "" + mTXs.Groups[1] );
-											y = Double.Parse( "" + mTXs.Groups[2] );
+											x = Double.Parse( "" + mTXs.Groups[1], CultureInfo.InvariantCulture );
+											y = Double.Parse( "" + mTXs.Groups[2], CultureInfo.InvariantCulture );
 											label.textLineVertices.Add( new Location( x, y ) );				
 										}
 										else
@@ -397,8 +398,8 @@ namespace Com.Galtetia
 										Match mTXa = rTXa.Match( s );
 										if ( mTXa.Success ) 
 										{
-											x = Double.Parse( "" + mTXa.Groups[1] );
-											y = Double.Parse( "" + mTXa.Groups[2] );
+											x = Double.Parse( "" + mTXa.Groups[1], CultureInfo.InvariantCulture );
+											y = Double.Parse( "" + mTXa.Groups[2], CultureInfo.InvariantCulture );
 											label.arrowVertices.Add( new Location( x, y ) );				
 										}
 										else

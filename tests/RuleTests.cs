@@ -24,14 +24,15 @@ namespace Exemplar.Tests {
 			Assert.True(Near(arcs, 95, 390, Color.Green));
 
 			Layer towns = new Layer(Path.Combine(root, "data/vector/north-towns"), "pppoint.e00", Color.Green);
-			Assert.True(Near(Paint(towns), 620, 90, Color.Green));
+			Bitmap drawn = Paint(towns);
+			Assert.True(Near(drawn, 620, 90, Color.Green));
 			Com.Galtetia.Label label = (Com.Galtetia.Label)Assert.Single(towns.LabelList);
 			Assert.Equal("Port Ness", label.text);
 			// the text in the layer's colour
 			bool green = false, white = false;
 			for(int x = 572; x < 600; x++) {
-				green |= Near(Paint(towns), x, 95, Color.Green);
-				white |= Near(Paint(towns), x, 95, Color.White);
+				green |= Near(drawn, x, 95, Color.Green);
+				white |= Near(drawn, x, 95, Color.White);
 			}
 			Assert.True(green && !white);
 			Assert.Equal(1, ((Location)label.textLineVertices[0]).x);

@@ -30,10 +30,10 @@ namespace Com.Galtetia {
 		// draws the annotation text at its specified location
 		public void paint(object sender, PaintEventArgs e,int width, int height, double mapX, double mapY, double zoom, System.Drawing.Color color) {
 			Graphics graphics = e.Graphics;
-			SolidBrush redBrush = new SolidBrush(color); 
+			SolidBrush brush = new SolidBrush(color); 
 			int x = (int)((((Location)textLineVertices[0]).x-mapX)*zoom+width/2);
 			int y = (int)((-(((Location)textLineVertices[0]).y-mapY)*zoom+height/2));
-			graphics.DrawString(text,new System.Drawing.Font("Verdana",6), redBrush,new RectangleF(x,y,100,20));
+			graphics.DrawString(text,new System.Drawing.Font("Verdana",6), brush,new RectangleF(x,y,100,20));
 		}
 	}
 }

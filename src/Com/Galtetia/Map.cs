@@ -22,9 +22,9 @@ namespace Com.Galtetia
 
 		public MenuItem menuItem;
 
-		public Map(string dataBasedir, string fPath, LayerInfo _layerInfo) {
+		public Map(string dataBasedir, string mapName, LayerInfo _layerInfo) {
 			baseDir = dataBasedir;
-			name = fPath;
+			name = mapName;
 			menuItem = new MenuItem(name);
 			menuItem.Checked = visible;
 			path = baseDir + name;

@@ -51,10 +51,10 @@ namespace Com.Galtetia
 		private void HandlePaint(object sender,System.Windows.Forms.PaintEventArgs e) {
 			Graphics g = e.Graphics;
 			g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-			Brush semiTransparentBrush = new SolidBrush(Color.Black);
+			Brush textBrush = new SolidBrush(Color.Black);
 			Font f = new Font("Verdana",6.0f);
-			g.DrawString(title,f,semiTransparentBrush,new RectangleF(10,10,150,10));
-			g.DrawString(status,f,semiTransparentBrush,new RectangleF(10,50,150,10));
+			g.DrawString(title,f,textBrush,new RectangleF(10,10,150,10));
+			g.DrawString(status,f,textBrush,new RectangleF(10,50,150,10));
 			g.Dispose();
 		}
     }

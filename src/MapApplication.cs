@@ -128,10 +128,8 @@ namespace Exemplar {
 
 					// we got a regular attribute
 					if(mParse.Success) {
-						Group groupAttribute = mParse.Groups[1];
-						Group groupValue = mParse.Groups[2];
-						string inputAttribute = ""+groupAttribute;
-						string inputValue = ""+groupValue;
+						string inputAttribute = ""+mParse.Groups[1];
+						string inputValue = ""+mParse.Groups[2];
 
 						// Some kind of map attribute
 						// WE ARE IN => map-[mapName] * 

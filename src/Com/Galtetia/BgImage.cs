@@ -25,10 +25,9 @@ public class BgImage {
 	private bool visible = true;
 
 	public BgImage(String _filename) {
-		BgImage me = this;
 		filename = _filename;
 		log = new Log(Log.NOTICE);
-		me.LoadFiles();
+		LoadFiles();
 		menuItem = new MenuItem(name);
 		menuItem.Checked = true;
 	}
@@ -43,10 +42,10 @@ public class BgImage {
 		}finally{}
 		try{
 			Regex re = new Regex(@"^(.+)\.(.+?)$");
-			Match romneyCare = re.Match(filename);
+			Match fileMatch = re.Match(filename);
 			log.debug("Looking for image info file that goes with [" + filename + "]");
-			if (romneyCare.Success == true) {
-				String iinfo = romneyCare.Groups[1] + ".txt";
+			if (fileMatch.Success == true) {
+				String iinfo = fileMatch.Groups[1] + ".txt";
 				log.debug("Filename was compatible with converting to [" + iinfo + "]");
 				if (File.Exists(iinfo) == false) {
 					log.warning("File does not exist [" + iinfo + "]");
@@ -59,10 +58,8 @@ public class BgImage {
 						log.debug("Line:" + l);
 						Match m = re2.Match(l);
 						if (m.Success == true) {
-							Group grp1 = m.Groups[1];
-							Group grp2 = m.Groups[2];
-							String key = "" + grp1;
-							String val = "" + grp2;
+							String key = "" + m.Groups[1];
+							String val = "" + m.Groups[2];
 							if (key.ToLower() == "lat1") {log.debug("lat1=" + val); y1 = Double.Parse(val, CultureInfo.InvariantCulture);}
 							if (key.ToLower() == "lon1") {log.debug("lon1=" + val); x1 = Double.Parse(val, CultureInfo.InvariantCulture);}
 							if (key.ToLower() == "lat2") {log.debug("lat2=" + val); y2 = Double.Parse(val, CultureInfo.InvariantCulture);}

@@ -106,29 +106,29 @@ namespace Com.Galtetia
 					for ( int i = 0; i < mc.Count; i+=2) {
 						string value = mc[i].Value;
 						if ( lineCount == 1 ) {
-							Regex x = new Regex("-Lat\"?$|^lat$|^latitude$");
-							Regex y = new Regex("-Lon\"?|^lon$|^longitude$");
-							Regex z = new Regex("-Cat.*$");
-							Regex id_regex = new Regex("-Id\"?$");
-							Regex v = new Regex("-Val$");
-							Match m = x.Match(value);
-							Match n = y.Match(value);
-							Match o = z.Match(value);
-							Match p = id_regex.Match(value);
-							Match q = v.Match(value);
-							if ( m.Success ) {
+							Regex latRegex = new Regex("-Lat\"?$|^lat$|^latitude$");
+							Regex lonRegex = new Regex("-Lon\"?|^lon$|^longitude$");
+							Regex catRegex = new Regex("-Cat.*$");
+							Regex idRegex = new Regex("-Id\"?$");
+							Regex valRegex = new Regex("-Val$");
+							Match latMatch = latRegex.Match(value);
+							Match lonMatch = lonRegex.Match(value);
+							Match catMatch = catRegex.Match(value);
+							Match idMatch = idRegex.Match(value);
+							Match valMatch = valRegex.Match(value);
+							if ( latMatch.Success ) {
 								log.debug("Lat field:"+i);
 								latFieldNum = i;
-							} else if ( n.Success ) {
+							} else if ( lonMatch.Success ) {
 								log.debug("Lon field:"+i);
 								lonFieldNum = i;
-							} else if ( p.Success ) {
+							} else if ( idMatch.Success ) {
 								log.debug("Id field:"+i);
 								idFieldNum = i;
-							} else if ( o.Success ) {
+							} else if ( catMatch.Success ) {
 								log.debug("Cat field:"+i);
 								catFieldNumHash.Add(i,true);
-							} else if ( q.Success ) {
+							} else if ( valMatch.Success ) {
 								log.debug("Cat field:"+i);
 								valFieldNum = i;
 							}

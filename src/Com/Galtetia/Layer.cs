@@ -81,100 +81,91 @@ namespace Com.Galtetia
 				int mode = NONE;
 				
 				//Initialize the regexs used to control the parsing process.
-				Regex r = new Regex( @"^EXP +0 +(.+?) *$" );//Export file name
-				Regex r2 = new Regex( @"^LAB +(.+?)$" );//Label Point Coordinates and topology
-				Regex r3 = new Regex( @"^TOL +(.+?)$" );//Tolerence
-				Regex r4 = new Regex( @"^TX7 +(.+?)$" );//Annotations
-				Regex r5 = new Regex( @"^SIN +(.+?)$" );//Spatial index
-				Regex r6 = new Regex( @"^LOG +(.+?)$" );//Coverage History
-				Regex r10 = new Regex( @"^PRJ +(.+?)$" );//Projection Parameters
-				Regex r11 = new Regex( @"^ARC +(.+?)$" );//Arc Coord and Topology
-				Regex r12 = new Regex( @"^PAL +(.+?)$" );//Polygon topology
+				Regex expRegex = new Regex( @"^EXP +0 +(.+?) *$" );//Export file name
+				Regex labRegex = new Regex( @"^LAB +(.+?)$" );//Label Point Coordinates and topology
+				Regex tolRegex = new Regex( @"^TOL +(.+?)$" );//Tolerence
+				Regex tx7Regex = new Regex( @"^TX7 +(.+?)$" );//Annotations
+				Regex sinRegex = new Regex( @"^SIN +(.+?)$" );//Spatial index
+				Regex logRegex = new Regex( @"^LOG +(.+?)$" );//Coverage History
+				Regex prjRegex = new Regex( @"^PRJ +(.+?)$" );//Projection Parameters
+				Regex arcRegex = new Regex( @"^ARC +(.+?)$" );//Arc Coord and Topology
+				Regex palRegex = new Regex( @"^PAL +(.+?)$" );//Polygon topology
 				
-				Regex r20 = new Regex( @"^(.{10})(.{10})(.{14})(.{14})$" );//Label line point parser
-				Regex r21 = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );//Arc Coord and Topology early parse
-				Regex r22 = new Regex( @"^(.{10})(.{10})(.{14})$" );//Tolerence
-				Regex r23 = new Regex( @"^(.{10})(.{14})(.{14})(.{14})(.{14})$" );//Polygon Topology
-				Regex r24 = new Regex( @"^        -1         0         0         0         0         0         0$" );//End of data token
+				Regex labLineRegex = new Regex( @"^(.{10})(.{10})(.{14})(.{14})$" );//Label line point parser
+				Regex arcLineRegex = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );//Arc Coord and Topology early parse
+				Regex tolLineRegex = new Regex( @"^(.{10})(.{10})(.{14})$" );//Tolerence
+				Regex palLineRegex = new Regex( @"^(.{10})(.{14})(.{14})(.{14})(.{14})$" );//Polygon Topology
+				Regex endRegex = new Regex( @"^        -1         0         0         0         0         0         0$" );//End of data token
 				
 				//while there is more input...
 				for( ; s != null; s = sr.ReadLine(), lineNum++ ) 
 				{
 					//Test to see if this is a start-of-section line.
-					Match m = r.Match( s );
-					Match m2 = r2.Match( s );
-					Match m3 = r3.Match( s );
-					Match m4 = r4.Match( s );
-					Match m5 = r5.Match( s );
-					Match m6 = r6.Match( s );
-					Match m10 = r10.Match( s );
-					Match m11 = r11.Match( s );
-					Match m12 = r12.Match( s );
+					Match expMatch = expRegex.Match( s );
+					Match labMatch = labRegex.Match( s );
+					Match tolMatch = tolRegex.Match( s );
+					Match tx7Match = tx7Regex.Match( s );
+					Match sinMatch = sinRegex.Match( s );
+					Match logMatch = logRegex.Match( s );
+					Match prjMatch = prjRegex.Match( s );
+					Match arcMatch = arcRegex.Match( s );
+					Match palMatch = palRegex.Match( s );
 					
 					//export mode
-					if ( m.Success ) 
+					if ( expMatch.Success ) 
 					{
-						Group g = m.Groups[1];
-						log.debug( "EXP Mode (export). Export file name='" + g + "'" );
+						log.debug( "EXP Mode (export). Export file name='" + expMatch.Groups[1] + "'" );
 						mode = EXP;
 					}
 					//Label point coordinates and topology
-					else if ( m2.Success ) 
+					else if ( labMatch.Success ) 
 					{
-						Group g = m2.Groups[1];
-						log.debug( "LAB mode (label point coordinates and topology). Precision='" + g + "'" );
+						log.debug( "LAB mode (label point coordinates and topology). Precision='" + labMatch.Groups[1] + "'" );
 						mode = LAB;
 					}
 					//Tolerence
-					else if ( m3.Success ) 
+					else if ( tolMatch.Success ) 
 					{
-						Group g = m3.Groups[1];
-						log.debug( "TOL mode (tolerence). Precision='" + g + "'" );
+						log.debug( "TOL mode (tolerence). Precision='" + tolMatch.Groups[1] + "'" );
 						mode = TOL;
 					}
 					//Annotations
-					else if ( m4.Success ) 
+					else if ( tx7Match.Success ) 
 					{
-						Group g = m4.Groups[1];
-						log.debug( "TX7 mode (annotations). Precision='" + g + "'" );
+						log.debug( "TX7 mode (annotations). Precision='" + tx7Match.Groups[1] + "'" );
 						mode = TX7;
 						//just skip this for now.
 						s = sr.ReadLine();
 						lineNum++;
 					}
 					//Spatial index
-					else if ( m5.Success ) 
+					else if ( sinMatch.Success ) 
 					{
-						Group g = m5.Groups[1];
-						log.debug( "SIN mode (Spatial Index). Precision='" + g + "'" );
+						log.debug( "SIN mode (Spatial Index). Precision='" + sinMatch.Groups[1] + "'" );
 						mode = SIN;
 					}
 					//Projection parameters
-					else if( m10.Success )
+					else if( prjMatch.Success )
 					{
-						Group g = m10.Groups[1];
-						log.debug("PRJ mode (Projection parameters). Precision='" + g + "'");
+						log.debug("PRJ mode (Projection parameters). Precision='" + prjMatch.Groups[1] + "'");
 						mode = PRJ;
 					}
 					//Coverage History
-					else if ( m6.Success ) 
+					else if ( logMatch.Success ) 
 					{
-						Group g = m6.Groups[1];
-						log.debug( "LOG mode (Coverage History). Precision='" + g + "'" );
+						log.debug( "LOG mode (Coverage History). Precision='" + logMatch.Groups[1] + "'" );
 						mode = LOG;
 					}
 					//Arc Coordinates and Topology
-					else if ( m11.Success ) 
+					else if ( arcMatch.Success ) 
 					{
-						Group g = m11.Groups[1];
-						log.debug( "ARC mode (Arc coordinates and topology). Precision='" + g + "'" );
+						log.debug( "ARC mode (Arc coordinates and topology). Precision='" + arcMatch.Groups[1] + "'" );
 						mode = ARC;
 					}
 					//Polygon Topology
-					else if ( m12.Success ) 
+					else if ( palMatch.Success ) 
 					{
-						Group g = m12.Groups[1];
-						log.debug( "PAL mode (Polygon topology). Precision='" + g + "'" );
+						log.debug( "PAL mode (Polygon topology). Precision='" + palMatch.Groups[1] + "'" );
 						mode = PAL;
 					}
 					//Extract the actually important data, which depends on the mode we're in.
@@ -189,13 +180,13 @@ namespace Com.Galtetia
 								log.warning( "GeoData file appears malformed.  Got an extra ine in EXP mode." );
 								break;
 							case LAB:
-								Match mm = r20.Match( s );
-								if ( mm.Success ) 
+								Match labLineMatch = labLineRegex.Match( s );
+								if ( labLineMatch.Success ) 
 								{
-									int coverageId = int.Parse( "" + mm.Groups[1] );
-									int polygon = int.Parse( "" + mm.Groups[2] );
-									double x = Double.Parse( "" + mm.Groups[3], CultureInfo.InvariantCulture );
-									double y = Double.Parse( "" + mm.Groups[4], CultureInfo.InvariantCulture );
+									int coverageId = int.Parse( "" + labLineMatch.Groups[1] );
+									int polygon = int.Parse( "" + labLineMatch.Groups[2] );
+									double x = Double.Parse( "" + labLineMatch.Groups[3], CultureInfo.InvariantCulture );
+									double y = Double.Parse( "" + labLineMatch.Groups[4], CultureInfo.InvariantCulture );
 									
 									log.debug( "Lab: coverageId='" + coverageId + "' polygon='" + polygon + "' x='" + x + "' y='" + y + "'" );									
 									locationList.Add( new Location( x, y ) );
@@ -220,15 +211,15 @@ namespace Com.Galtetia
 								}
 								break;
 							case TOL:
-								Match mmm = r22.Match( s );
-								if ( mmm.Success ) 
+								Match tolLineMatch = tolLineRegex.Match( s );
+								if ( tolLineMatch.Success ) 
 								{
 									log.debug( "Ignoring TOL line [" + s + "]" );
 								}
 								else
 								{
-									Match m7 = r24.Match( s );
-									if ( m7.Success ) 
+									Match endMatch = endRegex.Match( s );
+									if ( endMatch.Success ) 
 									{
 										log.debug( "End of TOL section" );
 										mode = NONE;
@@ -236,15 +227,15 @@ namespace Com.Galtetia
 								}
 								break;
 							case PAL:
-								Match m9= r23.Match( s );
-								if ( m9.Success ) 
+								Match palLineMatch = palLineRegex.Match( s );
+								if ( palLineMatch.Success ) 
 								{
 									log.debug( "Ignoring PAL line [" + s + "]" );
 								}
 								else
 								{
-									Match m8 = r24.Match( s );
-									if ( m8.Success ) 
+									Match endMatch = endRegex.Match( s );
+									if ( endMatch.Success ) 
 									{
 										log.debug( "End of PAL section" );
 										mode = NONE;
@@ -252,17 +243,17 @@ namespace Com.Galtetia
 								}
 								break;
 							case ARC:
-								Match mmmm = r21.Match( s );
-								if ( mmmm.Success ) 
+								Match arcLineMatch = arcLineRegex.Match( s );
+								if ( arcLineMatch.Success ) 
 								{
 									Arc arc = new Arc();
-									arc.coverageNum = int.Parse( "" + mmmm.Groups[1] );
-									arc.coverageId = int.Parse( "" + mmmm.Groups[2] );
-									arc.fromNode = int.Parse( "" + mmmm.Groups[3] );
-									arc.toNode = int.Parse( "" + mmmm.Groups[4] );
-									arc.leftPolygon = int.Parse( "" + mmmm.Groups[5] );
-									arc.rightPolygon = int.Parse( "" + mmmm.Groups[6] );
-									arc.numberOfCoordinates = int.Parse( "" + mmmm.Groups[7] );
+									arc.coverageNum = int.Parse( "" + arcLineMatch.Groups[1] );
+									arc.coverageId = int.Parse( "" + arcLineMatch.Groups[2] );
+									arc.fromNode = int.Parse( "" + arcLineMatch.Groups[3] );
+									arc.toNode = int.Parse( "" + arcLineMatch.Groups[4] );
+									arc.leftPolygon = int.Parse( "" + arcLineMatch.Groups[5] );
+									arc.rightPolygon = int.Parse( "" + arcLineMatch.Groups[6] );
+									arc.numberOfCoordinates = int.Parse( "" + arcLineMatch.Groups[7] );
 									
 									//Parse all the subsequent lines until we have the expected number of coordinates.
 									for( int i = 0; i < (arc.numberOfCoordinates+1)/2; i++ ) 
@@ -301,8 +292,8 @@ namespace Com.Galtetia
 								}
 								else
 								{
-									Match m8 = r24.Match( s );
-									if ( m8.Success ) 
+									Match endMatch = endRegex.Match( s );
+									if ( endMatch.Success ) 
 									{
 										log.debug( "End of ARC section" );
 										mode = NONE;
@@ -311,8 +302,8 @@ namespace Com.Galtetia
 								break;
 							case TX7:
 								Label label = new Label();
-								Match m13 = r24.Match( s );
-								if ( m13.Success ) 
+								Match tx7EndMatch = endRegex.Match( s );
+								if ( tx7EndMatch.Success ) 
 								{
 									log.debug( "End of TX7 Section" );
 									s = sr.ReadLine();
@@ -322,17 +313,17 @@ namespace Com.Galtetia
 								else
 								{
 									log.debug( "TX7 LINE: [" + s + "]" );
-									Regex r30 = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );
-									Match mTX30 = r30.Match( s );
-									if ( mTX30.Success ) 
+									Regex tx7Line1Regex = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );
+									Match tx7Line1Match = tx7Line1Regex.Match( s );
+									if ( tx7Line1Match.Success ) 
 									{
-										label.userId = int.Parse( "" + mTX30.Groups[1] );
-										label.level = int.Parse( "" + mTX30.Groups[2] );
-										label.numTextLineVertices = int.Parse( "" + mTX30.Groups[3] );
-										label.numArrowVertices = int.Parse( "" + mTX30.Groups[4] );
-										label.font = int.Parse( "" + mTX30.Groups[5]);
+										label.userId = int.Parse( "" + tx7Line1Match.Groups[1] );
+										label.level = int.Parse( "" + tx7Line1Match.Groups[2] );
+										label.numTextLineVertices = int.Parse( "" + tx7Line1Match.Groups[3] );
+										label.numArrowVertices = int.Parse( "" + tx7Line1Match.Groups[4] );
+										label.font = int.Parse( "" + tx7Line1Match.Groups[5]);
 										//skip offset - NA
-										label.chars = int.Parse( "" + mTX30.Groups[7] );
+										label.chars = int.Parse( "" + tx7Line1Match.Groups[7] );
 										log.debug( "UserID=[" + label.userId + "] Level=[" + label.level + "] NumTextLineVertices=[" + label.numTextLineVertices + "] numArrowVertices=[" + label.numArrowVertices + "] Font=[" + label.font + "] Chars=[" + label.chars + "] "  );
 									}
 									else
@@ -341,11 +332,11 @@ namespace Com.Galtetia
 									}
 									s = sr.ReadLine();
 									lineNum++;
-									Regex r31 = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );
-									Match mTX31 = r31.Match( s );
-									if ( mTX31.Success ) 
+									Regex tx7Line2Regex = new Regex( @"^(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})(.{10})$" );
+									Match tx7Line2Match = tx7Line2Regex.Match( s );
+									if ( tx7Line2Match.Success ) 
 									{
-										label.textJustification = int.Parse( "" + mTX31.Groups[1] );
+										label.textJustification = int.Parse( "" + tx7Line2Match.Groups[1] );
 										log.debug( "textJustification=" + Label.textJustifyString[label.textJustification] );
 									}
 									else

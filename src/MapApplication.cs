@@ -492,23 +492,23 @@ namespace Exemplar {
 			mainItem.Click += new EventHandler(HandleGeneralMenuClick);
 
 			log.debug("Adding Find Menu");
-			MenuItem editMenu = mainMenu.MenuItems.Add("F&ind");
+			MenuItem findMenu = mainMenu.MenuItems.Add("F&ind");
 			mainItem = new MenuItem("&Find..");
-			editMenu.MenuItems.Add(mainItem);
+			findMenu.MenuItems.Add(mainItem);
 			mainItem.Click += new EventHandler(HandleGeneralMenuClick);
 			mainItem = new MenuItem("Find &Next..");
-			editMenu.MenuItems.Add(mainItem);
+			findMenu.MenuItems.Add(mainItem);
 			mainItem.Click += new EventHandler(HandleGeneralMenuClick);
 			
 				
 			// Maps
 			log.debug("Adding Maps Menu");
-			MenuItem layerMenu = mainMenu.MenuItems.Add("&Maps");
+			MenuItem mapsMenu = mainMenu.MenuItems.Add("&Maps");
 
 				
 			// Background Maps
 			log.debug("Adding Background Maps Menu");
-			MenuItem bgImageMenu = layerMenu.MenuItems.Add("&Background Maps");
+			MenuItem bgImageMenu = mapsMenu.MenuItems.Add("&Background Maps");
 			foreach(BgImage image in imageList) {
 				bgImageMenu.MenuItems.Add(image.menuItem);
 				image.menuItem.Click += new EventHandler(HandleBgImageMenuClick);
@@ -517,7 +517,7 @@ namespace Exemplar {
 			// Vector Maps.
 			// NOTE: this also creates the Layers Menu
 			log.debug("Adding Vector Maps Menu");
-			MenuItem vectorMapMenu = layerMenu.MenuItems.Add("&Vector Maps");
+			MenuItem vectorMapMenu = mapsMenu.MenuItems.Add("&Vector Maps");
 
 			// Add Layers Menu
 			log.debug("Adding Layers Menu");
@@ -544,7 +544,7 @@ namespace Exemplar {
 		
 			// Overlays
 			log.debug("Adding Overlay Maps Menu");
-			MenuItem overlayMapMenu = layerMenu.MenuItems.Add("&Overlay Maps");
+			MenuItem overlayMapMenu = mapsMenu.MenuItems.Add("&Overlay Maps");
 			foreach(Overlay overlay in overlayList) {
 				overlayMapMenu.MenuItems.Add(overlay.menuItem);
 				overlay.menuItem.Click += new EventHandler(HandleOverlayMenuClick);
